@@ -1,0 +1,6 @@
+namespace Ucx2Mdx
+{
+    public abstract class MdxFseqBlock
+    {
+    }
+}
