@@ -58,9 +58,13 @@ namespace Ucx2Mdx
                             ascf.Serialize(bw);
                         }
 
-                        using (var alpha24 = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height),
-                            PixelFormat.Format24bppRgb))
+                        using (var alpha24 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format24bppRgb))
                         {
+                            using (var graphics = Graphics.FromImage(alpha24))
+                            {
+                                graphics.DrawImage(bmp, 0, 0, bmp.Width, bmp.Height);
+                            }
+
                             alpha24.Save(Path.Combine(meshDir, "skin1.bmp"), ImageFormat.Bmp);
                         }
                     }
