@@ -55,7 +55,7 @@ namespace UELib
     public static class UnrealStreamImplementations
     {
         // A compact index: sign and 6 bits in the first byte, then 7 bits a byte while bit 7 says more follow.
-        public static int ReadIndex( this IUnrealStream stream )
+        internal static int ReadIndex( this IUnrealStream stream )
         {
             var first = stream.ReadByte();
             var value = first & 0x3F;
