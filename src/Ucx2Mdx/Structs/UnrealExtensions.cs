@@ -9,7 +9,7 @@ namespace Ucx2Mdx
     {
         public static void ReadArray( this IUnrealStream stream, out UArray<byte> array )
         {
-            var v = stream.Position;
+            var position = stream.Position;
 
             var lng = UnrealStreamImplementations.ReadLength(stream);
             array = new UArray<byte>(lng);
@@ -19,12 +19,12 @@ namespace Ucx2Mdx
                 array.Add(stream.ReadByte());
             }
 
-            stream.LastPosition = v;
+            stream.LastPosition = position;
         }
         
         public static void ReadArray( this IUnrealStream stream, out UArray<short> array )
         {
-            var v = stream.Position;
+            var position = stream.Position;
 
             var lng = UnrealStreamImplementations.ReadLength(stream);
             array = new UArray<short>(lng);
@@ -34,7 +34,7 @@ namespace Ucx2Mdx
                 array.Add(stream.ReadInt16());
             }
 
-            stream.LastPosition = v;
+            stream.LastPosition = position;
         }
 
         public static Color ToColorBGR( this UColor color )
