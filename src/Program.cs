@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Runtime.InteropServices;
-using Ucx2Mdx;
 using UELib;
 using UELib.Core;
 using UELib.Core.Types;
@@ -58,14 +57,14 @@ namespace Ucx2Mdx
                             ascf.Serialize(bw);
                         }
 
-                        using (var alpha24 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format24bppRgb))
+                        using (var rgb24 = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format24bppRgb))
                         {
-                            using (var graphics = Graphics.FromImage(alpha24))
+                            using (var graphics = Graphics.FromImage(rgb24))
                             {
                                 graphics.DrawImage(bmp, 0, 0, bmp.Width, bmp.Height);
                             }
 
-                            alpha24.Save(Path.Combine(meshDir, "skin1.bmp"), ImageFormat.Bmp);
+                            rgb24.Save(Path.Combine(meshDir, "skin1.bmp"), ImageFormat.Bmp);
                         }
                     }
                 }
@@ -124,7 +123,7 @@ namespace Ucx2Mdx
             var bmpData = bmp.LockBits(new Rectangle(0, 0, mip.USize, mip.VSize), ImageLockMode.WriteOnly,
                 PixelFormat.Format8bppIndexed);
 
-            var copyLength = (int) Math.Min((long) mip.Data.Length, (long) Math.Abs(bmpData.Stride) * bmpData.Height);
+            var copyLength = (int) Math.Min(mip.Data.Length, (long) Math.Abs(bmpData.Stride) * bmpData.Height);
             Marshal.Copy(mip.Data, 0, bmpData.Scan0, copyLength);
             
             bmp.UnlockBits(bmpData);
