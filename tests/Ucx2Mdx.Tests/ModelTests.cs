@@ -14,7 +14,7 @@ namespace Ucx2Mdx.Tests
         }
 
         [Fact]
-        public void ModelJob_WritesTheMeshAsMdx()
+        public void Main_WritesTheMeshAsMdx()
         {
             var mdx = Convert(new TestMesh
             {

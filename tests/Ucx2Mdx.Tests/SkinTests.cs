@@ -9,7 +9,7 @@ namespace Ucx2Mdx.Tests
     public class SkinTests
     {
         [Fact]
-        public void SkinJob_WritesTheFirstTextureThroughThePaletteAs24BitBmp()
+        public void Main_WritesTheFirstTextureThroughThePaletteAs24BitBmp()
         {
             var package = TestPackage.WithMesh(new TestMesh());
             package.AddTexture("Second", 4, 4, i => 200);
